@@ -287,8 +287,8 @@ namespace Player
             string title  = PlayList.PlayedItem.title;
 
             // Empty tags fall back to localized placeholder text.
-            if (artist == "") artist = Lang.Other[1];
-            if (title  == "") title  = Lang.Other[0];
+            if (String.IsNullOrEmpty(artist)) artist = Lang.Other[1];
+            if (String.IsNullOrEmpty(title))  title  = Lang.Other[0];
 
             // PlayedItemIndex is zero-based, so the first track shows as "1.".
             this.info.Text = ((PlayList.PlayedItemIndex + 1).ToString() + ". " + artist + " - " + title + " * ("

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Player.Tests
+{
+    public class PlayListTests : IDisposable
+    {
+        private App app = new App();
+
+        public void Dispose()
+        {
+            app.Dispose();
+        }
+
+        [Fact]
+        public void AddedFolderIsListedAndPlaysOnToTheEnd()
+        {
+            string folder = App.NewFolder();
+            App.WriteMp3(Path.Combine(folder, "a.mp3"), 40, "Title A", "Artist A");
+            App.WriteMp3(Path.Combine(folder, "b.mp3"), 40, "Title B", "Artist B");
+            App.WriteMp3(Path.Combine(folder, "sub", "c.mp3"), 40);
+            ListBox list = App.Find<ListBox>(Program.fpl, "list");
+            Label info = App.Find<Label>(Program.fm, "info");
+            app.Do(() => PlayList.AddFolder(folder));
+            Assert.Equal(3, app.Do(() => list.Items.Count));
+            Assert.StartsWith("c.mp3 ", app.Do(() => (string)list.Items[2]));
+            app.Do(() =>
+            {
+                list.SelectedIndex = 1;
+                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(list, new object[] { EventArgs.Empty });
+            });
+            Assert.Equal("2. Artist B - Title B * (0:01)", app.Do(() => info.Text));
+            // At the end of a track the next one plays; an untagged one shows the placeholders.
+            Assert.True(App.WaitFor(() => PlayList.PlayedItemIndex == 2));
+            Assert.Equal("3. Unknown artist - Unknown title * (0:01)", app.Do(() => info.Text));
+            Assert.Equal(2, app.Do(() => list.SelectedIndex));
+            Assert.True(App.WaitFor(() => Mp3.Status == Mp3Status.Ready));
+            Assert.Equal(2, PlayList.PlayedItemIndex);
+        }
+
+        [Fact]
+        public void StaleConfigIndexSelectsNothing()
+        {
+            app.Exit();
+            using (BinaryWriter cfg = new BinaryWriter(File.Create(App.Cfg)))
+            {
+                foreach (int value in new int[] { 0, 0, 0, 40, 380, 260, 9, 0 }) cfg.Write(value);
+                cfg.Write((byte)1);
+            }
+            using (App again = new App(true))
+            {
+                Assert.Equal(-1, again.Do(() => App.Find<ListBox>(Program.fpl, "list").SelectedIndex));
+            }
+        }
+
+        [Fact]
+        public void Mp3TimesPausesAndSeeksThroughTheStandIn()
+        {
+            string folder = App.NewFolder();
+            App.WriteMp3(Path.Combine(folder, "a.mp3"), 80, "Title A", "Artist A");
+            app.Do(() => PlayList.AddFolder(folder));
+            app.Do(() => PlayList.Play(0));
+            // 80 frames of 1152 samples at 44.1 kHz.
+            Assert.InRange((double)Mp3.Time, 2090 - 27, 2090 + 27);
+            Assert.True(App.WaitFor(() => Mp3.Position >= 500));
+            app.Do(() => Mp3.Pause());
+            ulong held = Mp3.Position;
+            Thread.Sleep(500);
+            app.Do(() => Mp3.Play());
+            Assert.True(App.WaitFor(() => Mp3.Position != held));
+            Assert.InRange(Mp3.Position, held, held + 300);
+            app.Do(() => Mp3.Position = 1500);
+            Assert.True(App.WaitFor(() => Mp3.Position >= 1500));
+            Assert.True(Mp3.Position < 1800);
+            app.Do(() => Mp3.Stop());
+            Assert.Equal(0ul, Mp3.Position);
+        }
+    }
+}

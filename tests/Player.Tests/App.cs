@@ -27,6 +27,7 @@ namespace Player.Tests
                 File.Delete(Cfg);
                 File.Delete(SavedList);
             }
+            // What a new process starts with: no handlers, no filter, an empty list.
             foreach (Type type in new Type[] { typeof(Mp3), typeof(PlayList), typeof(Hook) })
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);

@@ -30,8 +30,7 @@ namespace Player.Tests
             app.Do(() =>
             {
                 list.SelectedIndex = 1;
-                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(list, new object[] { EventArgs.Empty });
+                App.Mouse(list, "OnDoubleClick", 5);
             });
             Assert.Equal("2. Artist B - Title B * (0:01)", app.Do(() => info.Text));
             // At the end of a track the next one plays; an untagged one shows the placeholders.

@@ -42,7 +42,8 @@ static long long open_file(const char *file, const char *alias)
     mpg123_handle *mh;
     mpg123_init();
     mh = mpg123_new(NULL, NULL);
-    if (mh && mpg123_param(mh, MPG123_ADD_FLAGS, MPG123_QUIET, 0) == MPG123_OK && mpg123_open(mh, file) == MPG123_OK && mpg123_scan(mh) == MPG123_OK
+    if (mh && mpg123_param(mh, MPG123_ADD_FLAGS, MPG123_QUIET, 0) == MPG123_OK
+        && mpg123_open(mh, file) == MPG123_OK && mpg123_scan(mh) == MPG123_OK
         && mpg123_getformat(mh, &rate, &channels, &encoding) == MPG123_OK)
         samples = mpg123_length(mh);
     mpg123_delete(mh);

@@ -13,7 +13,7 @@ namespace Player
     public static class Mp3
     {
         [DllImport("winmm.dll")]
-        private static extern long mciSendString(string strCommand, StringBuilder strReturn, int iReturnLength, IntPtr hwndCallback);
+        private static extern int mciSendString(string strCommand, StringBuilder strReturn, int iReturnLength, IntPtr hwndCallback);
         private static Mp3Status status;
         private static string path;
         private static ulong time = 0;
@@ -75,7 +75,7 @@ namespace Player
             // Status is forced to Ready so Play passes its state check. Assigning a position
             // therefore resumes playback, even from Paused.
             set { 
-                SendString(string.Format("seek MediaFile to {0}", value));
+                if (!SendString(string.Format("seek MediaFile to {0}", value))) return;
                 status = Mp3Status.Ready;
                 Play();
             } 
@@ -86,7 +86,7 @@ namespace Player
         private static bool SendString(string pcommand)
         {
             long ReturnCode = mciSendString(pcommand, null, 0, IntPtr.Zero);
-            return true;
+            return ReturnCode == 0;
         }
         public static bool Open(string file_name)
         {
@@ -105,11 +105,11 @@ namespace Player
             // Convert.ToUInt64 throws if the reply is not a number.
             time = Convert.ToUInt64(len.ToString());
             timer.Interval = 100;
+            timer.Tick -= new EventHandler(timer_Tick);
             timer.Tick += new EventHandler(timer_Tick);
             path = file_name;
             status = Mp3Status.Ready;
-            // Raised without a null check, so a FileOpened handler must already be attached.
-            fileOpened(null, null);
+            if (fileOpened != null) fileOpened(null, null);
             return true;
         }
         public static bool Play(string file_name)
@@ -125,7 +125,7 @@ namespace Player
             if (!SendString("play MediaFile")) return false;
             status = Mp3Status.Playing;
             timer.Start();
-            playing(null, null);
+            if (playing != null) playing(null, null);
             return true;
         }
         public static bool Pause()
@@ -145,7 +145,7 @@ namespace Player
             status = Mp3Status.Ready;
             timer.Stop();
             position = 0;
-            positionChange(null, null);
+            if (positionChange != null) positionChange(null, null);
             return true;
         }
         public static bool Close()
@@ -174,7 +174,7 @@ namespace Player
                     if (position >= time)
                     {
                         status = Mp3Status.Ready;
-                        playingDone(null, null);
+                        if (playingDone != null) playingDone(null, null);
                     }
                 }
             }

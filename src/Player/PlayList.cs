@@ -77,8 +77,8 @@ namespace Player
                 it.title = sr.ReadLine();
                 it.artist = sr.ReadLine();
                 it.album = sr.ReadLine();
-                // A missing last line reads as null, which converts to 0. Non-numeric text throws.
-                it.time = Convert.ToUInt64(sr.ReadLine());
+                // A missing last line or non-numeric text reads as 0.
+                ulong.TryParse(sr.ReadLine(), out it.time);
                 items.Add(it);
             }
             sr.Close();

@@ -28,8 +28,8 @@ namespace Player
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             
-            // Mp3.Open raises FileOpened without a null check, so this handler must be attached
-            // before any file is opened.
+            // Attached before any file is opened, so every opened file's length is stored on its
+            // item.
             Mp3.FileOpened += new EventHandler(PlayList.Mp3_FileOpened);
             ticon.Icon = Properties.Resources.player;
             fpl = new formPL();

@@ -34,7 +34,7 @@ static long long position(void)
     return p < dev.length ? p : dev.length;
 }
 
-static long long open_file(const char *file, const char *alias)
+static int open_file(const char *file, const char *alias)
 {
     long rate;
     int channels, encoding;
@@ -56,7 +56,7 @@ static long long open_file(const char *file, const char *alias)
     return 0;
 }
 
-long long mciSendString(const char *command, char *ret, int len, void *hwnd)
+int mciSendString(const char *command, char *ret, int len, void *hwnd)
 {
     char file[4096], verb[16], alias[64];
     const char *rest;

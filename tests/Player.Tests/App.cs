@@ -28,9 +28,7 @@ namespace Player.Tests
                 File.Delete(SavedList);
             }
             // What a new process starts with: no handlers, no filter, an empty list.
-            foreach (Type type in new Type[] { typeof(Mp3), typeof(PlayList), typeof(Hook) })
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+            Unhook(typeof(Mp3), typeof(PlayList), typeof(Hook));
             if (Hook.filter != null) Application.RemoveMessageFilter(Hook.filter);
             typeof(PlayList).GetField("played_item", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
             typeof(Mp3).GetField("position", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0ul);
@@ -42,6 +40,16 @@ namespace Player.Tests
             thread.IsBackground = true;
             thread.Start();
             Assert.True(WaitFor(() => Program.fm != null && Program.fm.Visible));
+        }
+
+        /// <summary>
+        /// Drops every handler of the types' static events.
+        /// </summary>
+        public static void Unhook(params Type[] types)
+        {
+            foreach (Type type in types)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -62,10 +63,28 @@ namespace Player.Tests
             string folder = App.NewFolder();
             App.WriteMp3(Path.Combine(folder, "a.mp3"), 80, "Title A", "Artist A");
             app.Do(() => PlayList.AddFolder(folder));
-            app.Do(() => PlayList.Play(0));
+            // However often a file is opened, a tick of the timer raises one position change at most.
+            System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)typeof(Mp3)
+                .GetField("timer", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            int ticks = 0, changes = 0;
+            EventHandler tick = (s, e) => ticks++;
+            EventHandler change = (s, e) => { changes++; Thread.Sleep(2); };
+            app.Do(() =>
+            {
+                PlayList.Play(0);
+                PlayList.Play(0);
+                timer.Tick += tick;
+                Mp3.PositionChange += change;
+            });
             // 80 frames of 1152 samples at 44.1 kHz.
             Assert.InRange((double)Mp3.Time, 2090 - 27, 2090 + 27);
             Assert.True(App.WaitFor(() => Mp3.Position >= 500));
+            app.Do(() =>
+            {
+                timer.Tick -= tick;
+                Mp3.PositionChange -= change;
+            });
+            Assert.InRange(changes, 1, ticks);
             app.Do(() => Mp3.Pause());
             ulong held = Mp3.Position;
             Thread.Sleep(500);
@@ -77,6 +96,35 @@ namespace Player.Tests
             Assert.True(Mp3.Position < 1800);
             app.Do(() => Mp3.Stop());
             Assert.Equal(0ul, Mp3.Position);
+        }
+
+        [Fact]
+        public void Mp3FailsOnAMissingFileAndPlaysWithoutHandlers()
+        {
+            string folder = App.NewFolder();
+            App.WriteMp3(Path.Combine(folder, "a.mp3"), 20);
+            App.WriteMp3(Path.Combine(folder, "b.mp3"), 20);
+            Exception thrown = null;
+            ThreadExceptionEventHandler report = (s, e) => thrown = e.Exception;
+            app.Do(() =>
+            {
+                Application.ThreadException += report;
+                PlayList.AddFolder(folder);
+            });
+            File.Delete(PlayList.items[1].path);
+            // With nothing open the seek fails and nothing plays; a file that is gone fails to open.
+            app.Do(() => Mp3.Position = 100);
+            Assert.Equal(Mp3Status.Closed, Mp3.Status);
+            Assert.False(app.Do(() => PlayList.Play(1)));
+            Assert.Equal(Mp3Status.Closed, Mp3.Status);
+            // With no handlers, a file still opens, plays, stops and plays to its end.
+            app.Do(() => App.Unhook(typeof(Mp3)));
+            Assert.True(app.Do(() => Mp3.Play(PlayList.items[0].path)));
+            Assert.True(app.Do(() => Mp3.Stop()));
+            Assert.True(app.Do(() => Mp3.Play()));
+            Assert.True(App.WaitFor(() => Mp3.Status == Mp3Status.Ready));
+            app.Do(() => Application.ThreadException -= report);
+            Assert.Null(thrown);
         }
     }
 }

@@ -191,7 +191,7 @@ namespace Player
             public string artist;
             public string album;
             public string year;
-            public string commnet;
+            public string comment;
             public byte dummy;
             public byte track;
             public byte genre;
@@ -228,7 +228,7 @@ namespace Player
                             artist = ReadString(sr.BaseStream, 30);
                             album = ReadString(sr.BaseStream, 30);
                             year = ReadString(sr.BaseStream, 4);
-                            commnet = ReadString(sr.BaseStream, 28);
+                            comment = ReadString(sr.BaseStream, 28);
                             dummy = (byte)sr.BaseStream.ReadByte();
                             track = (byte)sr.BaseStream.ReadByte();
                             genre = (byte)sr.BaseStream.ReadByte();

@@ -18,10 +18,10 @@ namespace Player
         [STAThread]
         static void Main()
         {
-            Version vversion = new Version(Application.ProductVersion);
+            Version version = new Version(Application.ProductVersion);
             // Packs the version into one number, Major * 10 + Minor. For example, 1.4 becomes 14.
             // The update check compares against this value.
-            ver = vversion.Major * 10 + vversion.Minor;
+            ver = version.Major * 10 + version.Minor;
 
             Application.ApplicationExit += new EventHandler(Application_ApplicationExit);
 

@@ -85,8 +85,7 @@ namespace Player
 
         private static bool SendString(string pcommand)
         {
-            long ReturnCode = mciSendString(pcommand, null, 0, IntPtr.Zero);
-            return ReturnCode == 0;
+            return mciSendString(pcommand, null, 0, IntPtr.Zero) == 0;
         }
         public static bool Open(string file_name)
         {
@@ -169,7 +168,7 @@ namespace Player
                 ulong p = Convert.ToUInt64(pos.ToString());
                 if (position != p)
                 {
-                    position = Convert.ToUInt64(pos.ToString());
+                    position = p;
                     if (positionChange != null) positionChange(null, null);
                     if (position >= time)
                     {

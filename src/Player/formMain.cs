@@ -1,17 +1,7 @@
 using System;
-
-using System.Security.Permissions;
-using System.Security.AccessControl;
-
-
-
 using System.ComponentModel;
-
-
 using System.Windows.Forms;
 using System.Drawing;
-
-
 
 namespace Player
 {
